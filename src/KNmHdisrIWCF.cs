@@ -5,7 +5,7 @@ namespace AppServerBridge
     [ComVisible(true), Guid("899F2C70-3C3D-455B-92B4-03A679AD5813")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         //Meotodos
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

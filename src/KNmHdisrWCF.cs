@@ -15,23 +15,23 @@ namespace AppServerBridge
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
         //CONSIGURACION
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             ServiceWrapper<ServiceReference.IAppServerService> appServer =
-                    new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB);
+                    new ServiceWrapper<ServiceReference.IAppServerService>(server, service);
             com = appServer.Channel;
         }
 

@@ -1,15 +1,15 @@
 using System.ServiceModel;
 namespace KactusDiscovery
 {
-    // Opens a session channel of contract T to the app server valueA ("host:port"), service valueB.
+    // Opens a session channel of contract T to the named service of the app server at server ("host:port").
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string server, string service)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + server + "/" + service));
             Channel = factory.CreateChannel();
         }
     }
