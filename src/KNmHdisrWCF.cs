@@ -276,12 +276,12 @@ namespace AppServerBridge
             try
             {
                 g_data_in = p_data_in;
-                object[] pdataincolet = (object[])p_data_in;
+                object[] arrayDataIN = (object[])p_data_in;
                 object[] salidaarray;
 
-                int generic = com.ProgramLogin(pdataincolet, out salidaarray, out p_txtError);
+                int result = com.ProgramLogin(arrayDataIN, out salidaarray, out p_txtError);
                 p_data_out = salidaarray;
-                return generic;
+                return result;
             }
             catch (FaultException e)
             {
@@ -306,21 +306,21 @@ namespace AppServerBridge
         }
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] pDataincolet;
+            object[] arrayDataIN;
             if (pDataIN is DBNull)
             {
-                pDataincolet = new object[1];
-                pDataincolet[0] = "";
+                arrayDataIN = new object[1];
+                arrayDataIN[0] = "";
             }
             else
-            { pDataincolet = (object[])pDataIN; }
+            { arrayDataIN = (object[])pDataIN; }
             try
             {
                 object[] salidaarray;
 
-                int generic = com.Generic(pDataincolet, out salidaarray);
+                int result = com.Generic(arrayDataIN, out salidaarray);
                 pDataOUT = salidaarray;
-                return generic;
+                return result;
             }
             catch (FaultException e)
             {
@@ -389,10 +389,10 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pArrProincolet = (object[])pArrPrograma;
+                object[] arrayPrograma = (object[])pArrPrograma;
 
                 object[] salidaarray;
-                com.BuscarPathProgramaArreglo(pArrProincolet, pStParams, pStTipUsua, pStCodUsua, out salidaarray);
+                com.BuscarPathProgramaArreglo(arrayPrograma, pStParams, pStTipUsua, pStCodUsua, out salidaarray);
                 pDataOUT = salidaarray;
 
             }
@@ -419,11 +419,9 @@ namespace AppServerBridge
             try
             {
 
-                object[] pDataincolet = (object[])pDataIN;
+                object[] arrayDataIN = (object[])pDataIN;
 
-               int salidaarray;
-                 salidaarray= com.GenerarRMT(pDataincolet);
-               return salidaarray;
+                return com.GenerarRMT(arrayDataIN);
 
             }
             catch (FaultException e)
@@ -449,8 +447,8 @@ namespace AppServerBridge
             try
             {
 
-                object[] pDataincolet = (object[])pDataIN;
-                com.AsignaEmpresa(pDataincolet);
+                object[] arrayDataIN = (object[])pDataIN;
+                com.AsignaEmpresa(arrayDataIN);
               
             }
             catch (FaultException e)
@@ -475,12 +473,12 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pDataincolet = (object[])pDataIN;
+                object[] arrayDataIN = (object[])pDataIN;
                 object[] salidaarray;
 
-                int generic = com.EjecutarSQL(pDataincolet, out salidaarray, out pStError);
+                int result = com.EjecutarSQL(arrayDataIN, out salidaarray, out pStError);
                 pDataOUT = salidaarray;
-                return generic;
+                return result;
 
             }
             catch (FaultException e)
@@ -491,22 +489,22 @@ namespace AppServerBridge
             {
                 InicializaServer();
 
-                object[] pDataincolet = (object[])pDataIN;
+                object[] arrayDataIN = (object[])pDataIN;
                 object[] salidaarray;
 
-                int generic = com.EjecutarSQL(pDataincolet, out salidaarray, out pStError);
+                int result = com.EjecutarSQL(arrayDataIN, out salidaarray, out pStError);
                 pDataOUT = salidaarray;
-                return generic;
+                return result;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] pDataincolet = (object[])pDataIN;
+                object[] arrayDataIN = (object[])pDataIN;
                 object[] salidaarray;
 
-                int generic = com.EjecutarSQL(pDataincolet, out salidaarray, out pStError);
+                int result = com.EjecutarSQL(arrayDataIN, out salidaarray, out pStError);
                 pDataOUT = salidaarray;
-                return generic;
+                return result;
             }
 
             catch (Exception e)
